@@ -1,0 +1,39 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System;
+using SylaRiaFramework;
+
+public class GameOverContinueStageButtonMes : MonoBehaviour
+{
+	private Text uitext;
+
+	// Use this for initialization
+	void Start ()
+	{
+
+		uitext = GetComponent<Text> ();
+
+		// On floors ending in 1 the whole continue panel two levels up is hidden.
+		if (App.floor % 10 == 1) {
+			transform.parent.parent.gameObject.SetActive (false);
+		}
+	}
+	
+	// Update is called once per frame
+	void Update ()
+	{
+		// toNextFloor is clamped but never used. The message shows App.floor itself.
+		BigInteger toNextFloor = App.floor;
+		if (toNextFloor < 2) {
+			toNextFloor = 2;
+		}
+	
+		uitext.text = 
+			string.Format (App.GetLang ("continue_mes"),
+			                App.GetLang ("continue_cost"), 
+			                App.floor,
+			                User.chip)
+			                .Replace ("%newline%", Environment.NewLine);
+
+	}
+}
