@@ -50,6 +50,7 @@ public class BackGroundManager : MonoBehaviour {
 
         if (pauseStatus)
         {
+            long.TryParse(ServerManager.instance.time, out App.oldResumeTimer);
             Debug.Log("resumeTimer:" + App.oldResumeTimer);
             // The id is static so the resume call can cancel the notification scheduled on pause.
             rndNotifyID = UnityEngine.Random.Range(0,65535);

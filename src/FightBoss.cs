@@ -61,8 +61,8 @@ public class FightBoss : MonoBehaviour
 			App.floor = App.stopFloor;
 			// stagedata has one row beyond the stages per loop. With 11 rows, floor 23 gives stage
 			// 3 and loop 2.
-			App.stage = (int)(App.floor % (App.stagedata.GetLength (0) - 1));
-			App.loopcnt = (int)(App.floor / (App.stagedata.GetLength (0) - 1));
+			App.stage = (int)((App.floor - 1) % (App.stagedata.GetLength (0) - 1) + 1);
+			App.loopcnt = (int)((App.floor - 1) / (App.stagedata.GetLength (0) - 1));
 			App.LoadFloorData ();
 			UserDataManager.instance.AppToUser();
 		} else if (!App.isNegativeFeedBack) {
@@ -76,8 +76,8 @@ public class FightBoss : MonoBehaviour
 			} else {
 				App.floor--;
 			}
-			App.stage = (int)(App.floor % (App.stagedata.GetLength (0) - 1));
-			App.loopcnt = (int)(App.floor / (App.stagedata.GetLength (0) - 1));
+			App.stage = (int)((App.floor - 1) % (App.stagedata.GetLength (0) - 1) + 1);
+			App.loopcnt = (int)((App.floor - 1) / (App.stagedata.GetLength (0) - 1));
 			App.LoadFloorData ();
 			UserDataManager.instance.AppToUser();
 		}

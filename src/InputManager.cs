@@ -62,7 +62,7 @@ public class InputManager : MonoBehaviour
     private string[] PermitDeleteObj =
     {
         "CharaPopup", "SharePopup", "ShareBoostPopup", "ReviewPopup", "ItemPopup", "NextStagePopup", "GameOverPopup",
-        "BossPopup", "Console", "TutorialPopup"
+        "BossPopup", "Console", "TutorialPopup", "FreePopup", "CharaShopCanvas", "ShopCanvas", "HistoryCanvas"
     };
 
     private Vector3[] nowTouchPos = new Vector3[10];
@@ -508,7 +508,6 @@ public class InputManager : MonoBehaviour
         GameOverPopup();
         BossPopup();
         ItemPopup();
-        SharePopup();
         ReviewPopup();
         FreePopup();
         ShareBoostPopup();
@@ -1392,8 +1391,8 @@ public class InputManager : MonoBehaviour
                     Debug.Log("** DebugPoint ** floor:" + App.floor);
                     UserDataManager.instance.UserToApp();
                     long.TryParse(Server.GetBind("debug_warp_goto_floor"), out App.floor);
-                    App.stage = (int) (App.floor % (App.stagedata.GetLength(0) - 1));
-                    App.loopcnt = (int) (App.floor / (App.stagedata.GetLength(0) - 1));
+                    App.stage = (int) ((App.floor - 1) % (App.stagedata.GetLength(0) - 1) + 1);
+                    App.loopcnt = (int) ((App.floor - 1) / (App.stagedata.GetLength(0) - 1));
                     BigDecimal.TryParse(Server.GetBind("debug_warp_getE"), ref App.prod);
                     UserDataManager.instance.AppToUser();
                     Debug.Log("** /DebugPoint **");

@@ -1,0 +1,9 @@
+namespace SylaRiaFramework
+{
+	// columns of tableProd
+	public enum CHARA_CSV
+	{
+		BONUS = 3,
+		VALUE = 4
+	}
+}

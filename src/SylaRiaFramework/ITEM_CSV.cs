@@ -1,0 +1,8 @@
+namespace SylaRiaFramework
+{
+	// columns of tableItem
+	public enum ITEM_CSV
+	{
+		YEN = 4
+	}
+}

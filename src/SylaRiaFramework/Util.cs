@@ -1,0 +1,76 @@
+using UnityEngine;
+
+namespace SylaRiaFramework
+{
+    /// <summary>
+    /// Opens prefabs as objects, popups and windows, and turns image bytes into sprites.
+    /// A popup opens where its prefab lies (the home scene's view) unless the caller moves it.
+    /// </summary>
+    public class Util
+    {
+        public static Vector2 center = new Vector2(0.5f, 0.5f);
+
+        // bytes of the textures made by ImageToSprite
+        public static long texAmountSize;
+
+        // null when the prefab is missing; under a parent it keeps its local position
+        public static GameObject CreateGameObject(string path, string name, Transform parent = null)
+        {
+            var prefab = Resources.Load<GameObject>(path);
+            if (prefab == null)
+            {
+                return null;
+            }
+
+            var obj = Object.Instantiate(prefab);
+            obj.name = name;
+            if (parent != null)
+            {
+                obj.transform.SetParent(parent, false);
+            }
+
+            return obj;
+        }
+
+        public static GameObject CreatePopup(string path, string name, Transform parent = null, bool worldPositionStays = true)
+        {
+            var obj = Create(path, name, parent, worldPositionStays);
+            if (obj != null)
+            {
+                App.nowPopupObj = obj;
+            }
+
+            return obj;
+        }
+
+        public static GameObject CreateWindow(string path, string name, Transform parent = null, bool worldPositionStays = true)
+        {
+            var obj = Create(path, name, parent, worldPositionStays);
+            if (obj != null)
+            {
+                App.nowWindowObj = obj;
+            }
+
+            return obj;
+        }
+
+        private static GameObject Create(string path, string name, Transform parent, bool worldPositionStays)
+        {
+            var obj = CreateGameObject(path, name);
+            if (obj != null && parent != null)
+            {
+                obj.transform.SetParent(parent, worldPositionStays);
+            }
+
+            return obj;
+        }
+
+        public static Sprite ImageToSprite(byte[] bytes, Vector2 pivot)
+        {
+            var tex = new Texture2D(2, 2);
+            tex.LoadImage(bytes);
+            texAmountSize += tex.width * tex.height * 4;
+            return Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), pivot);
+        }
+    }
+}
