@@ -86,16 +86,10 @@ namespace Host
 
         // A frame waits for the HTTP requests in flight and the queued tasks, and frames are paced (1 ms) while
         // the network was busy in the last 0.1 s, so that downloads take frames, not wall-clock time.
-        static double W, F;
         static void Frame()
         {
-            var sw = System.Diagnostics.Stopwatch.StartNew();
             SpinWait.SpinUntil(() => Volatile.Read(ref Requests.busy) == 0 && ThreadPool.PendingWorkItemCount == 0, 10000);
-            var a = sw.Elapsed.TotalMilliseconds;
             Engine.Frame(FrameTime);
-            var b = sw.Elapsed.TotalMilliseconds;
-            W += a; F += b - a; if (b - a > 5) System.Console.Error.WriteLine($"slow f{Time.frameCount} {b-a:F1}");
-            if (Time.frameCount % 3000 == 0) System.Console.Error.WriteLine($"f{Time.frameCount} wait {W:F0} frame {F:F0} recent {Environment.TickCount64 - Volatile.Read(ref Requests.last)} pend {ThreadPool.PendingWorkItemCount}");
             if (Environment.TickCount64 - Volatile.Read(ref Requests.last) < 100) Thread.Sleep(1);
         }
 

@@ -18,7 +18,8 @@ namespace Host
                 typeof(TimeManager), typeof(DamageDisp), typeof(CaptureScreenShotManager), typeof(BackGroundManager), typeof(CoverManager));
 
             // outside GameRoot: shown while GameRoot's children are hidden
-            var loading = Obj(Obj(null, "LoadingScene", 4000, 0, typeof(LoadingScene)), "LoadingRoot", 0, 0);
+            var loadingScene = Obj(null, "LoadingScene", 4000, 0);
+            var loading = Obj(loadingScene, "LoadingRoot", 0, 0);
             Obj(loading, "ShowDownloadZIP", 320, -600, typeof(Text));
             Obj(loading, "Annotation", 320, -800, typeof(Text));
             for (int i = 1; i <= 8; i++)
@@ -61,8 +62,10 @@ namespace Host
             Obj(debug, "Console", 20, -20, typeof(Text), typeof(Console));
             Obj(debug, "DebugTime", 20, -200, typeof(DebugTime));
 
-            // last: its Awake hides its children until Init ends
+            // last: its Awake hides its children until Init ends; then LoadingScene, whose Start comes after
+            // GameRoot's (that reads the cached texts)
             root.AddComponent<GameRoot>();
+            loadingScene.AddComponent<LoadingScene>();
         }
 
         // a battle place: NAME / Anim (Animator, CharaAnim) / Image (SpriteRenderer)
