@@ -32,6 +32,7 @@ public partial class GameRoot : MonoBehaviour {
 			}
 		}
 		yield return StartCoroutine(ServerManager.instance.GetNowTime(null));
+		yield return StartCoroutine(ServerManager.instance.ServerToLocal());
 
 		foreach (Transform child in transform){
 			child.gameObject.SetActive(true);

@@ -43,8 +43,14 @@ namespace SylaRiaFramework
             return obj;
         }
 
+        // one window at a time: the new one replaces the open one
         public static GameObject CreateWindow(string path, string name, Transform parent = null, bool worldPositionStays = true)
         {
+            if (App.nowWindowObj != null)
+            {
+                Object.Destroy(App.nowWindowObj);
+            }
+
             var obj = Create(path, name, parent, worldPositionStays);
             if (obj != null)
             {
