@@ -725,10 +725,9 @@ public partial class GameRoot : MonoBehaviour {
 		User.GetData("prodBoostSpeed", ref App.prodBoostSpeed);
 		if (App.boostTimer > 0) {
 			App.boostTimer -= Time.deltaTime;
-			// When the boost runs out, the multiplier is reset to 1 and isUpdatedCharaSpeed is
-			// set.
+			// When the boost runs out, the multiplier is reset to 1 and the speed is summed again.
 			if (App.boostTimer <= 0) {
-				App.isUpdatedCharaSpeed = true;
+				App.isUpdatedCharaSpeed = false;
 				App.prodBoostSpeed = 1;
 			}
 		}

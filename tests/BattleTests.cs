@@ -239,13 +239,11 @@ public class BattleTests : TestGame
         Assert.Null(GameObject.Find("ItemPopup"));
         Assert.Equal("4/s x2.00", Text("SpeedCounter"));
         Assert.InRange(App.boostTimer, 58f, 60f);
-        // the multiplier ends with the timer; the speed is summed again at the next clear
+        // the multiplier ends with the timer and the speed is summed again
         User.SetData("boostTimer", 1f);
         Run("wait 1.5");
         Assert.True(App.boostTimer <= 0);
         Assert.Equal((BigDecimal)1, App.prodBoostSpeed);
-        Assert.DoesNotContain("x", Text("SpeedCounter"));
-        Run("tap HomeScene/EffectGage", "wait 4.5");
         Assert.Equal("2/s", Text("SpeedCounter"));
     }
 
