@@ -7,8 +7,6 @@ public partial class GameRoot : MonoBehaviour {
 
 	// tables, saved game and server settings, then the home scene once the loading screen is done
 	private IEnumerator Init () {
-		App.isInit = false;
-
 		// the cached language text first, so that the download is checked against it
 		var langCache = Application.persistentDataPath + "/" + App.LANGUAGE_ROOT + "/" + App.LANGUAGE_ROOT + ".txt";
 		if(File.Exists(langCache)){

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Net.Http;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
