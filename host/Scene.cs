@@ -48,6 +48,7 @@ namespace Host
             Obj(Obj(home, "FightBoss", 80, -780, typeof(Image), typeof(Button), typeof(BoxCollider2D), typeof(FightBoss)), "fight_boss_text", 0, 0, typeof(Text));
             Obj(Obj(home, "ButtonSpeedUp", 200, -780, typeof(Button), typeof(BoxCollider2D), typeof(ButtonSpeedUp)), "Text", 0, 0, typeof(Text));
             Obj(home, "BGMSlider", 380, -780, typeof(Slider), typeof(BGMChanger));
+            Obj(home, "ButtonNavi", 560, -60, typeof(Button), typeof(ButtonNavi));
 
             var story = Obj(root, "StoryModeScene", 1000, 0, typeof(StoryController), typeof(StoryManager));
             Obj(story, "bg_stage", 320, -480, typeof(SpriteRenderer));
@@ -72,6 +73,10 @@ namespace Host
         static void Chara(GameObject parent, string name, float x, float y)
         {
             var anim = Obj(Obj(parent, name, x, y), "Anim", 0, 0, typeof(Animator));
+            // the controller: entry and attacks go back to walk when their clip ends
+            var t = anim.GetComponent<Animator>().transitions;
+            t["Base.battle_mychara_entry"] = t["Base.battle_boss_attack_1"] = "Base.battle_mychara_walk";
+            for (int i = 0; i < 15; i++) t["Base.battle_mychara_attack_" + i] = "Base.battle_mychara_walk";
             Obj(anim, "Image", 0, 0, typeof(SpriteRenderer));
             anim.AddComponent<CharaAnim>();
         }

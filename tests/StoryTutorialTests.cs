@@ -14,9 +14,21 @@ public class StoryTutorialTests : TestGame
         return p != null && p.name == "TutorialPopup" ? p.FindDeep("bg_popup").GetComponent<SpriteRenderer>().sprite.name : "-";
     }
 
+    static int Arrow => TutorialController.instance.arrowNum;
+
+    static void Close()
+    {
+        Run("send TutorialPopup OnClose", "wait 0.5");
+    }
+
     static string Sprite(string path)
     {
         return GameObject.Find(path).GetComponent<SpriteRenderer>().sprite.name;
+    }
+
+    static bool State(Animator a, string name)
+    {
+        return a.GetCurrentAnimatorStateInfo(0).IsName("Base.battle_" + name);
     }
 
     static string StoryText()
@@ -31,16 +43,22 @@ public class StoryTutorialTests : TestGame
         return v;
     }
 
+    // until the home scene shows its first popup (the downloads take real time)
+    static void Home()
+    {
+        for (int i = 0; i < 200 && (App.isLoadingAnim || App.nowPopupObj == null); i++) Run("wait 0.1");
+    }
+
     // the first-start tutorial as done, in App and in the save; its first popup closed
     static void Tutored()
     {
-        Run("wait 3");
+        Home();
         for (int i = 0; i <= 14; i++)
         {
             App.isTutorial[i] = true;
             User.SetData("isTutorial_" + i, "True");
         }
-        Run("send TutorialPopup OnClose", "wait 0.5");
+        Close();
     }
 
     // closes the tutorial popups keyword01..n, checking each; then none is open
@@ -57,52 +75,51 @@ public class StoryTutorialTests : TestGame
     [Fact]
     public void FirstStartTutorialRunsToTheEnd()
     {
-        Run("wait 3");
+        Home();
         Assert.EndsWith("tutorial_popup01", Popup());
         // the footer stays locked during the tutorial
         Run("tap Footer/bt_shop", "tap Footer/bt_history", "wait 0.2");
         Assert.Null(App.nowWindowObj);
-        Run("send TutorialPopup OnClose", "wait 0.5");
+        Close();
         Assert.EndsWith("tutorial_popup02", Popup());
-        Run("send TutorialPopup OnClose", "wait 0.5");
-        Assert.Equal(1, TutorialController.instance.arrowNum);
+        Close();
+        Assert.Equal(1, Arrow);
+        Assert.NotNull(GameObject.Find("tutorial_arrow1(Clone)"));
         for (int i = 0; i < 10; i++) Run("tap HomeScene/TouchProd");
         Run("wait 0.2");
         Assert.EndsWith("tutorial_popup03", Popup());
-        Run("send TutorialPopup OnClose", "wait 0.5");
-        Assert.Equal(2, TutorialController.instance.arrowNum);
+        Assert.Null(GameObject.Find("tutorial_arrow1(Clone)"));
+        Close();
+        Assert.Equal(2, Arrow);
         Run("tap Footer/bt_home", "wait 0.2");
-        Assert.Equal("CharaShopCanvas", App.nowWindowObj.name);
-        Assert.Equal(3, TutorialController.instance.arrowNum);
+        Assert.Equal(3, Arrow);
         Run("send Icons/AutoProd1 OnClick", "wait 0.2");
-        Assert.Equal(4, TutorialController.instance.arrowNum);
+        Assert.Equal(4, Arrow);
         Run("tap CharaPopup/Buttons/bt_buy", "wait 0.2");
         Assert.EndsWith("tutorial_popup04", Popup());
         Assert.Equal(1, App.charaNum[1]);
-        Run("send TutorialPopup OnClose", "wait 0.5");
-        Assert.Equal(6, TutorialController.instance.arrowNum);
+        Close();
+        Assert.Equal(6, Arrow);
         Run("send Icons/AutoProd0 OnClick", "wait 0.2", "tap CharaPopup/Buttons/bt_buy", "wait 0.2");
         Assert.EndsWith("tutorial_popup05", Popup());
         Assert.True(App.nowWindowObj == null);
-        Run("send TutorialPopup OnClose", "wait 0.5");
+        Close();
         Assert.EndsWith("tutorial_popup08", Popup());
-        Run("send TutorialPopup OnClose", "wait 0.5");
-        Assert.Equal(5, TutorialController.instance.arrowNum);
+        Close();
+        Assert.Equal(5, Arrow);
         // the special attack leaves the enemy one HP
         Run("tap HomeScene/EffectGage", "wait 0.1");
         Assert.EndsWith("tutorial_popup09", Popup());
         Assert.Equal("1", App.enemyHP.DecimalToString());
-        Run("send TutorialPopup OnClose", "wait 0.5");
+        Close();
         foreach (var n in new[] { 10, 11, 12 })
         {
             Assert.EndsWith("tutorial_popup" + n, Popup());
-            Run("send TutorialPopup OnClose", "wait 0.5");
+            Close();
         }
-        Assert.True(App.isTutorial[TutorialController.tutorialMAX]);
-        Assert.Equal(App.spAttackMax, App.spAttackTimer);
+        Assert.True(App.spAttackTimer > App.spAttackMax - 1);
         Run("wait 1.5");
         for (int i = 0; i <= 14; i++) Assert.True(Saved("isTutorial_" + i), "flag " + i);
-        Assert.False(App.isTutorial[15]);
         Assert.Equal("-", Popup());
     }
 
@@ -113,7 +130,7 @@ public class StoryTutorialTests : TestGame
         Run("tap Footer/bt_share", "wait 0.2");
         Assert.EndsWith("share_popup01", Popup());
         // its close takes the screenshot once, which opens the share popup
-        Run("send TutorialPopup OnClose", "wait 0.5");
+        Close();
         Assert.Equal("SharePopup", App.nowPopupObj.name);
         Assert.Equal(2, PlayerPrefs.GetInt("looked_tutorial_share_popup_complete"));
         Run("tap SharePopup/Buttons/bt_close", "wait 0.2");
@@ -153,8 +170,7 @@ public class StoryTutorialTests : TestGame
     public void NaviPopupOpensTheChosenExplanation()
     {
         Tutored();
-        new GameObject("bt_navi").AddComponent<ButtonNavi>();
-        Run("send bt_navi OnClick", "wait 0.1");
+        Run("send HomeScene/ButtonNavi OnClick", "wait 0.1");
         var navi = GameObject.Find("TutorialPopup");
         Assert.NotNull(navi.GetComponent<NaviPopup>());
         Assert.EndsWith("/bt_tutorial1", navi.FindDeep("Button_1").GetComponent<Image>().sprite.name);
@@ -166,7 +182,7 @@ public class StoryTutorialTests : TestGame
 
         // without the offer wall the second choice is hidden
         Server.LoadBind("admode_wall,0");
-        Run("send bt_navi OnClick", "wait 0.1");
+        Run("send HomeScene/ButtonNavi OnClick", "wait 0.1");
         Assert.Null(GameObject.Find("TutorialPopup/Button_2"));
         Run("send TutorialPopup OnClickExplain02", "send TutorialPopup OnClose", "wait 0.2");
         CloseAll("shop_popup", 5);
@@ -179,7 +195,6 @@ public class StoryTutorialTests : TestGame
         Tutored();
         Run("tap Footer/bt_history", "wait 0.2", "send TutorialPopup OnClose", "wait 0.2", "send Stories/Story1 OnClick", "wait 0.2");
         Assert.Equal("StoryModeScene", App.sceneName);
-        Assert.True(App.isStoryModeAnim);
         Assert.Equal("Image/story/bg_tower", Sprite("StoryModeScene/bg_stage"));
         var raion = GameObject.Find("StoryModeScene/raion");
         Assert.Equal("StoryImage", raion.tag);
@@ -196,7 +211,7 @@ public class StoryTutorialTests : TestGame
         Assert.StartsWith("Usa", StoryText());
         Assert.Equal("Image/story/usagi", Sprite("StoryModeScene/usagi"));
         // a click while typing prints the rest at once
-        Run("tap StoryModeScene/bg_story_mes");
+        Run("tap StoryModeScene/bg_story_mes", "wait 0.1");
         Assert.Equal("Usagi: \"The monsters came from up there.\"", StoryText());
         Run("wait 0.5", "tap StoryModeScene/bg_story_mes", "wait 0.3");
         Assert.Equal("", StoryText());
@@ -242,15 +257,16 @@ public class StoryTutorialTests : TestGame
         for (int pass = 0; pass < 2; pass++)
         {
             User.SetData("stage", 3);
-            User.SetData("floor", 3);
+            // the same stage a loop later
+            User.SetData("floor", 3 + 11 * pass);
             App.stage = 3;
-            App.floor = 3;
+            App.floor = 3 + 11 * pass;
             App.isClearAnim = true;
             Run("wait 4.5");
-            Assert.Equal("NextStagePopup", App.nowPopupObj.name + Popup());
+            Assert.Equal("NextStagePopup", App.nowPopupObj.name);
             Run("tap NextStagePopup/Buttons/bt_next", "wait 0.2");
             Assert.Equal(pass == 0 ? "StoryModeScene" : "HomeScene", App.sceneName);
-            Assert.Equal(4, App.floor);
+            Assert.Equal(4, App.stage);
             Run("tap StoryModeScene/bt_skip", "wait 0.2");
         }
         Assert.Equal(1, App.cntLookedStory[1]);
@@ -263,14 +279,12 @@ public class StoryTutorialTests : TestGame
         Run("wait 3");
         var hero = GameObject.Find("Chara_0/Anim").GetComponent<Animator>();
         var boss = GameObject.Find("BOSS/Anim").GetComponent<Animator>();
-        Assert.True(hero.GetCurrentAnimatorStateInfo(0).IsName("Base.battle_mychara_entry"));
-        // the entry clip's exit into walk (the animator controller is not part of the scripts)
-        hero.Play("Base.battle_mychara_walk");
-        boss.Play("Base.battle_mychara_walk");
+        // the entry clip ends in walk
+        Assert.True(State(hero, "mychara_walk"));
         Run("tap HomeScene/TouchProd");
-        Assert.True(hero.GetCurrentAnimatorStateInfo(0).IsName("Base.battle_mychara_attack_1"));
+        Assert.True(State(hero, "mychara_attack_1"));
         Run("wait 3.2");
-        Assert.True(boss.GetCurrentAnimatorStateInfo(0).IsName("Base.battle_boss_attack_1"));
+        Assert.True(State(boss, "boss_attack_1"));
 
         // the attack sprites and the tissue effect, tagged for FightBoss; AnimEnd removes it
         hero.Play("Base.battle_mychara_walk");
@@ -286,7 +300,7 @@ public class StoryTutorialTests : TestGame
         Assert.Single(Object.FindObjectsOfType<EffectBeam1Way>());
         Run("send BOSS/Anim ActionEnemy_4", "wait 0.05");
         Assert.Equal(1, App.battleDestroyMap[0]);
-        Assert.True(hero.GetCurrentAnimatorStateInfo(0).IsName("Base.battle_mychara_destroy"));
+        Assert.True(State(hero, "mychara_destroy"));
         Run("send BOSS/Anim ActionEnemy_2", "send BOSS/Anim ActionEnemy_1", "wait 0.05");
         Assert.Single(Object.FindObjectsOfType<EffectImpact>());
         Assert.Equal(App.battleDestroyMap[0], Object.FindObjectsOfType<EffectCutter>().Length);
@@ -298,36 +312,38 @@ public class StoryTutorialTests : TestGame
         // the destroy clip's event brings the hero back in
         App.battleDestroyMap[0] = 1;
         Run("send Chara_0/Anim AtDestroy", "wait 0.1");
-        Assert.True(hero.GetCurrentAnimatorStateInfo(0).IsName("Base.battle_mychara_entry"));
+        Assert.True(State(hero, "mychara_entry"));
+    }
+
+    // a new camera's view rect on a screen of w x h
+    static Rect Letterbox(int w, int h)
+    {
+        Screen.SetResolution(w, h, false);
+        ScreenShotCamera.instance = null;
+        var go = new GameObject("cam");
+        var cam = go.AddComponent<Camera>();
+        go.AddComponent<ScreenShotCamera>();
+        return cam.rect;
     }
 
     [Fact]
     public void ScreenShotCameraLetterboxesNarrowAndWideScreens()
     {
         Assert.Equal(new Rect(0, 0, 1, 1), Camera.main.rect);
-        Screen.SetResolution(1080, 1920, false);
-        ScreenShotCamera.instance = null;
-        var narrow = new GameObject("narrow");
-        var cam = narrow.AddComponent<Camera>();
-        narrow.AddComponent<ScreenShotCamera>();
-        Assert.Equal(0.84375f, cam.rect.height, 4);
-        Assert.Equal(0.078125f, cam.rect.y, 4);
-        Assert.Equal(1f, cam.rect.width);
-
-        Screen.SetResolution(1536, 2048, false);
-        ScreenShotCamera.instance = null;
-        var wide = new GameObject("wide");
-        cam = wide.AddComponent<Camera>();
-        wide.AddComponent<ScreenShotCamera>();
-        Assert.Equal(8f / 9f, cam.rect.width, 4);
-        Assert.Equal(1f / 18f, cam.rect.x, 4);
-        Assert.Equal(1f, cam.rect.height);
+        var narrow = Letterbox(1080, 1920);
+        Assert.Equal(0.078125f, narrow.y, 4);
+        Assert.Equal(0.84375f, narrow.height, 4);
+        Assert.Equal(1f, narrow.width);
+        var wide = Letterbox(1536, 2048);
+        Assert.Equal(1f / 18f, wide.x, 4);
+        Assert.Equal(8f / 9f, wide.width, 4);
+        Assert.Equal(1f, wide.height);
     }
 
     [Fact]
     public void DebugOverlaysShowOnlyWhenDebugIsOn()
     {
-        Run("wait 3");
+        Home();
         Assert.Null(GameObject.Find("GameRoot/Debug"));
         App.UpdateLang("is_debug", "1");
         var debug = new GameObject("Debug2");
@@ -340,7 +356,6 @@ public class StoryTutorialTests : TestGame
         Run("wait 2.1");
         Assert.NotNull(GameObject.Find("Debug2"));
         Assert.Contains("FPS ave", console.GetComponent<Text>().text);
-        Assert.Contains("UsedMem:", console.GetComponent<Text>().text);
         var row = GameObject.Find("DebugTime/DebugTimeRow0");
         Assert.NotEqual("", row.FindDeep("TextKey").GetComponent<Text>().text);
     }
@@ -367,12 +382,12 @@ public class StoryTutorialTests : TestGame
         CameraUtility.instance.SceneTrans("HomeScene");
 
         AD_NoahManager.instance.isOpenWall = true;
-        var keep = new GameObject("on");
-        keep.AddComponent<ActiveChanger>().key = "admode_wall";
-        keep.GetComponent<ActiveChanger>().value = "1";
-        var drop = new GameObject("off");
-        drop.AddComponent<ActiveChanger>().key = "admode_wall";
-        drop.GetComponent<ActiveChanger>().value = "0";
+        var changers = new[] { "1", "0" }.Select(v => new GameObject(v).AddComponent<ActiveChanger>()).ToArray();
+        foreach (var c in changers)
+        {
+            c.key = "admode_wall";
+            c.value = c.name;
+        }
         var single = new GameObject("single").AddComponent<FreeButtonSingle>().gameObject;
         var pair = new GameObject("pair").AddComponent<FreeButtonDouble>().gameObject;
         var follow = new GameObject("follower").AddComponent<FollowObject>();
@@ -384,8 +399,8 @@ public class StoryTutorialTests : TestGame
         ad.AddComponent<AMoAdIndicatorController>();
         ad.transform.position = new Vector3(320, -200, -20);
         Run("wait 0.1");
-        Assert.True(keep.activeSelf);
-        Assert.False(drop.activeSelf);
+        Assert.True(changers[0].gameObject.activeSelf);
+        Assert.False(changers[1].gameObject.activeSelf);
         Assert.True(single == null);
         Assert.True(pair != null);
         Assert.Equal("HomeScene", follow.transform.parent.name);

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: renderers, TextMesh, Sprite, textures (real PNG files), Animator; nothing is drawn.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -140,7 +141,16 @@ namespace UnityEngine
             playedAt = Time.now;
         }
 
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(state, (float)(Time.now - playedAt));
+        // The controller's exit-time transitions (state -> next state after exitTime seconds); it has no clips.
+        public Dictionary<string, string> transitions = new Dictionary<string, string>();
+        public float exitTime = 1f;
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            string next;
+            if (state != null && Time.now - playedAt >= exitTime && transitions.TryGetValue(state, out next)) Play(next);
+            return new AnimatorStateInfo(state, (float)(Time.now - playedAt));
+        }
     }
 
     public struct AnimatorStateInfo
