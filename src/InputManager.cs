@@ -47,7 +47,7 @@ public class InputManager : MonoBehaviour
     [SerializeField]
     private string[] OK_SE_ResponseObj =
     {
-        "bt_shaer", "bt_review"
+        "bt_share", "bt_review"
     };
 
     [Header("Cancel効果音鳴らすオブジェクト.")]

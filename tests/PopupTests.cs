@@ -228,5 +228,6 @@ public class PopupTests : TestGame
         Run("tap HomeScene/Footer/bt_home", "wait 0.1");
         Assert.Contains("SE se/cancel.wav", Run("tap CharaShopCanvas/bt_close"));
         Assert.Equal(new FileInfo(Path.Combine(dataDir, "se/cancel.wav")).Length, SoundManager.soundAmountSize);
+        Assert.Contains("SE se/ok.wav", Run("tap HomeScene/Footer/bt_share"));
     }
 }
