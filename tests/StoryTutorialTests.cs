@@ -97,6 +97,7 @@ public class StoryTutorialTests : TestGame
         Assert.Equal(4, Arrow);
         Run("tap CharaPopup/Buttons/bt_buy", "wait 0.2");
         Assert.EndsWith("tutorial_popup04", Popup());
+        Assert.Null(GameObject.Find("CharaPopup"));
         Assert.Equal(1, App.charaNum[1]);
         Close();
         Assert.Equal(6, Arrow);
@@ -283,7 +284,8 @@ public class StoryTutorialTests : TestGame
         Assert.True(State(hero, "mychara_walk"));
         Run("tap HomeScene/TouchProd");
         Assert.True(State(hero, "mychara_attack_1"));
-        Run("wait 3.2");
+        // its attack comes within a random 0-3 s of walking
+        for (int i = 0; i < 40 && !State(boss, "boss_attack_1"); i++) Run("wait 0.1");
         Assert.True(State(boss, "boss_attack_1"));
 
         // the attack sprites and the tissue effect, tagged for FightBoss; AnimEnd removes it

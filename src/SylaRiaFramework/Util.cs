@@ -37,6 +37,8 @@ namespace SylaRiaFramework
             var obj = Create(path, name, parent, worldPositionStays);
             if (obj != null)
             {
+                // one popup at a time, as with windows
+                Object.Destroy(App.nowPopupObj);
                 App.nowPopupObj = obj;
             }
 
