@@ -57,7 +57,7 @@ namespace SylaRiaFramework
 		// for display: at most two decimals, "12.5", "300"
 		public static string DecimalToString(BigDecimal d)
 		{
-			return d.Format(2, true);
+			return d.DecimalToString();
 		}
 
 		public string DecimalToString()

@@ -5,11 +5,6 @@ namespace SylaRiaFramework
 	{
 		public System.Numerics.BigInteger value;
 
-		public BigInteger(long v)
-		{
-			value = v;
-		}
-
 		public BigInteger(System.Numerics.BigInteger v)
 		{
 			value = v;

@@ -13,8 +13,8 @@ namespace SylaRiaFramework
         // bytes of the textures made by ImageToSprite
         public static long texAmountSize;
 
-        // null when the prefab is missing; under a parent it keeps its local position
-        public static GameObject CreateGameObject(string path, string name, Transform parent = null)
+        // null when the prefab is missing; under a parent it keeps its local position unless worldPositionStays
+        public static GameObject CreateGameObject(string path, string name, Transform parent = null, bool worldPositionStays = false)
         {
             var prefab = Resources.Load<GameObject>(path);
             if (prefab == null)
@@ -26,7 +26,7 @@ namespace SylaRiaFramework
             obj.name = name;
             if (parent != null)
             {
-                obj.transform.SetParent(parent, false);
+                obj.transform.SetParent(parent, worldPositionStays);
             }
 
             return obj;
@@ -34,7 +34,7 @@ namespace SylaRiaFramework
 
         public static GameObject CreatePopup(string path, string name, Transform parent = null, bool worldPositionStays = true)
         {
-            var obj = Create(path, name, parent, worldPositionStays);
+            var obj = CreateGameObject(path, name, parent, worldPositionStays);
             if (obj != null)
             {
                 // one popup at a time, as with windows
@@ -48,26 +48,12 @@ namespace SylaRiaFramework
         // one window at a time: the new one replaces the open one
         public static GameObject CreateWindow(string path, string name, Transform parent = null, bool worldPositionStays = true)
         {
-            if (App.nowWindowObj != null)
-            {
-                Object.Destroy(App.nowWindowObj);
-            }
+            Object.Destroy(App.nowWindowObj);
 
-            var obj = Create(path, name, parent, worldPositionStays);
+            var obj = CreateGameObject(path, name, parent, worldPositionStays);
             if (obj != null)
             {
                 App.nowWindowObj = obj;
-            }
-
-            return obj;
-        }
-
-        private static GameObject Create(string path, string name, Transform parent, bool worldPositionStays)
-        {
-            var obj = CreateGameObject(path, name);
-            if (obj != null && parent != null)
-            {
-                obj.transform.SetParent(parent, worldPositionStays);
             }
 
             return obj;

@@ -39,8 +39,7 @@ namespace UnityEngine
             foreach (var c in routines.ToArray()) c.Tick();
             routines.RemoveAll(c => c.done);
             Each("LateUpdate");
-            var cams = objects.Where(g => g.activeInHierarchy).SelectMany(g => g.comps.OfType<Camera>()).Where(c => c.enabled);
-            foreach (var c in cams.OrderBy(c => c.depth).ToArray())
+            foreach (var c in Object.FindObjectsOfType<Camera>().Where(c => c.enabled))
                 foreach (var b in c.gameObject.comps.OfType<MonoBehaviour>().ToArray())
                     if (b.started && Ready(b)) Call(b, "OnPostRender");
             while (doomed.Count > 0)
@@ -167,7 +166,7 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject s, Dictionary<Object, Object> map)
         {
-            var g = new GameObject(s.name, false) { active = s.active, tag = s.tag, layer = s.layer };
+            var g = new GameObject(s.name, false) { active = s.active, tag = s.tag };
             map[s] = g;
             map[s.transform] = g.transform;
             g.transform.localPosition = s.transform.localPosition;
@@ -221,8 +220,6 @@ namespace UnityEngine
         internal static double now, real;
         public static float timeScale = 1f;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float time => (float)now;
         // The host's frames are the clock: the sum of the frames' unscaled lengths.
         public static float realtimeSinceStartup => (float)real;
         public static int frameCount { get; private set; }
@@ -230,7 +227,6 @@ namespace UnityEngine
         internal static void Advance(float seconds)
         {
             frameCount++;
-            unscaledDeltaTime = seconds;
             deltaTime = seconds * timeScale;
             now += deltaTime;
             real += seconds;
@@ -239,7 +235,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             now = real = 0;
-            deltaTime = unscaledDeltaTime = 0;
+            deltaTime = 0;
             timeScale = 1f;
             frameCount = 0;
         }
@@ -247,10 +243,9 @@ namespace UnityEngine
 
     public static class Debug
     {
-        // Log and LogWarning print only when verbose; errors and exceptions always (stdout).
+        // Log prints only when verbose; errors and exceptions always (stdout).
         public static bool verbose;
         public static void Log(object message) { if (verbose) System.Console.WriteLine(message); }
-        public static void LogWarning(object message) { if (verbose) System.Console.WriteLine("Warning: " + message); }
         public static void LogError(object message) => System.Console.WriteLine("Error: " + message);
         public static void LogException(Exception exception) => System.Console.WriteLine("Exception: " + exception);
     }
@@ -258,8 +253,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random();
-        public static void InitState(int seed) => rng = new System.Random(seed);
-        public static float value => (float)rng.NextDouble();
         public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
         public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
     }

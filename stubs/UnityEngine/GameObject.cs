@@ -11,7 +11,6 @@ namespace UnityEngine
         internal readonly List<Component> comps = new List<Component>();
         internal bool active = true, inScene;
         public string tag = "Untagged";
-        public int layer;
         public Transform transform { get; }
 
         public GameObject() : this("New Game Object") { }
@@ -31,7 +30,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.p is null || transform.p.gameObject.activeInHierarchy);
-        public bool CompareTag(string tag) => this.tag == tag;
 
         public void SetActive(bool value)
         {
@@ -45,8 +43,6 @@ namespace UnityEngine
             foreach (var c in comps) if (c is T t) return t;
             return default;
         }
-        public Component GetComponent(Type type) => comps.FirstOrDefault(type.IsInstanceOfType);
-        public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
@@ -112,9 +108,6 @@ namespace UnityEngine
         public Vector3 localScale = Vector3.one;
 
         public Transform parent { get => p; set => SetParent(value); }
-        public Transform root => p is null ? this : p.root;
-        public int childCount => kids.Count;
-        public Transform GetChild(int index) => kids[index];
         public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
 
         // Direct children by name, or a path "a/b"; inactive ones too.

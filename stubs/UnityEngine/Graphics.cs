@@ -32,9 +32,6 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
         public Bounds bounds { get; private set; }
 
         // pivot is normalized (0..1) in the rect, as in Unity.
@@ -42,7 +39,7 @@ namespace UnityEngine
         {
             var size = new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0);
             var center = new Vector3((0.5f - pivot.x) * size.x, (0.5f - pivot.y) * size.y, 0);
-            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), bounds = new Bounds(center, size) };
+            return new Sprite { bounds = new Bounds(center, size) };
         }
     }
 
@@ -129,7 +126,7 @@ namespace UnityEngine
         }
     }
 
-    // No clips: it records the state last played; normalizedTime counts the seconds since then (as for a 1 s clip).
+    // No clips: it records the state last played.
     public class Animator : Behaviour
     {
         string state;
@@ -149,15 +146,14 @@ namespace UnityEngine
         {
             string next;
             if (state != null && Time.now - playedAt >= exitTime && transitions.TryGetValue(state, out next)) Play(next);
-            return new AnimatorStateInfo(state, (float)(Time.now - playedAt));
+            return new AnimatorStateInfo(state);
         }
     }
 
     public struct AnimatorStateInfo
     {
         readonly string state;
-        public float normalizedTime { get; }
-        internal AnimatorStateInfo(string state, float normalizedTime) { this.state = state; this.normalizedTime = normalizedTime; }
+        internal AnimatorStateInfo(string state) { this.state = state; }
 
         // Matches the full name ("Base.walk") or the short one ("walk").
         public bool IsName(string name) => state != null && (state == name || Short(state) == Short(name));

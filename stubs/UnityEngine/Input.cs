@@ -22,7 +22,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; private set; }
         public static Touch[] touches { get; private set; } = new Touch[0];
         public static int touchCount => touches.Length;
-        public static Touch GetTouch(int index) => touches[index];
         public static bool GetMouseButton(int button) => button == 0 && down;
         public static bool GetMouseButtonDown(int button) => button == 0 && down && !was;
         public static bool GetMouseButtonUp(int button) => button == 0 && !down && was;
@@ -63,19 +62,15 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        float? size;
-        public bool orthographic = true;
-        public float depth, nearClipPlane = 0.3f, farClipPlane = 1000f;
-        public Color backgroundColor = Color.black;
+        public float nearClipPlane = 0.3f;
         public Rect rect = new Rect(0, 0, 1, 1);
-        public RenderTexture targetTexture;
 
         // The enabled camera on the first active object tagged MainCamera.
         public static Camera main => Engine.objects.Where(g => g.tag == "MainCamera" && g.activeInHierarchy)
             .Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c is not null && c.enabled);
 
-        // Unless set, half the screen height: one world unit is one pixel.
-        public float orthographicSize { get => size ?? Screen.height / 2f; set => size = value; }
+        // Half the screen height: one world unit is one pixel.
+        public float orthographicSize => Screen.height / 2f;
         public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
         public float aspect => pixelRect.width / pixelRect.height;
 
@@ -102,21 +97,18 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size = new Vector2(100, 100), offset;
+        public Vector2 size = new Vector2(100, 100);
 
         internal bool Contains(Vector2 pt)
         {
             Vector3 s = transform.lossyScale, c = transform.position;
-            return Math.Abs(pt.x - c.x - offset.x * s.x) <= Math.Abs(size.x * s.x) / 2
-                && Math.Abs(pt.y - c.y - offset.y * s.y) <= Math.Abs(size.y * s.y) / 2;
+            return Math.Abs(pt.x - c.x) <= Math.Abs(size.x * s.x) / 2 && Math.Abs(pt.y - c.y) <= Math.Abs(size.y * s.y) / 2;
         }
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public Vector2 point;
-        public Transform transform => collider ? collider.transform : null;
         public static implicit operator bool(RaycastHit2D hit) => hit.collider;
     }
 
@@ -128,16 +120,12 @@ namespace UnityEngine
         {
             BoxCollider2D best = null;
             float bz = 0;
-            foreach (var g in Engine.objects)
+            foreach (var b in Object.FindObjectsOfType<BoxCollider2D>())
             {
-                if (!g.activeInHierarchy) continue;
-                foreach (var b in g.comps.OfType<BoxCollider2D>())
-                {
-                    float z = g.transform.position.z;
-                    if (b.enabled && b.Contains(origin) && (best is null || z <= bz)) { best = b; bz = z; }
-                }
+                float z = b.transform.position.z;
+                if (b.enabled && b.Contains(origin) && (best is null || z <= bz)) { best = b; bz = z; }
             }
-            return new RaycastHit2D { collider = best, point = origin };
+            return new RaycastHit2D { collider = best };
         }
     }
 }

@@ -143,12 +143,9 @@ namespace UnityEngine
 
         public static bool HasKey(string key) => D.ContainsKey(key);
         public static int GetInt(string key, int defaultValue = 0) => Get(key, "i:") is string s ? int.Parse(s) : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Get(key, "f:") is string s ? float.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
         public static string GetString(string key, string defaultValue = "") => Get(key, "s:") ?? defaultValue;
         public static void SetInt(string key, int value) => Put(key, "i:" + value);
-        public static void SetFloat(string key, float value) => Put(key, "f:" + value.ToString(CultureInfo.InvariantCulture));
         public static void SetString(string key, string value) => Put(key, "s:" + value);
-        public static void DeleteKey(string key) { D.Remove(key); Save(); }
         public static void DeleteAll() { D.Clear(); Save(); }
 
         public static void Save()
@@ -158,15 +155,11 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
-
     public static class Application
     {
         // Settings that the host and the tests set.
         public static string persistentDataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "PersistentData");
         public static string streamingAssetsPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static bool isEditor => false;
         public static void OpenURL(string url) => System.Console.WriteLine("OpenURL " + url);
     }
 
@@ -178,8 +171,6 @@ namespace UnityEngine
         public string url { get; }
         public byte[] bytes { get; private set; } = new byte[0];
         public string error { get; private set; }
-        public bool isDone => task.IsCompleted;
-        public float progress => isDone ? 1f : 0f;
         public string text => Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF');
 
         public WWW(string url)
