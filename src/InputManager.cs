@@ -1411,6 +1411,7 @@ public class InputManager : MonoBehaviour
                 {
                     UserDataManager.instance.UserToApp();
                     App.isNegativeFeedBack = true;
+                    App.stopFloor = App.floor;
                     App.floor -= 1;
                     App.stage -= 1;
                     if (App.stage <= 0)

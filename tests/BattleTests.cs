@@ -106,6 +106,12 @@ public class BattleTests : TestGame
         Assert.True(App.isNegativeFeedBack);
         Assert.Equal("30/30", Text("EnemyHPText"));
         Assert.True(App.friendHP > 97);
+        // "Return" goes back to the floor that was lost
+        Assert.Equal("Return", Text("fight_boss_text"));
+        Run("send HomeScene/FightBoss OnClick", "wait 0.5");
+        Assert.Equal(2L, App.floor);
+        Assert.Equal(2, App.stage);
+        Assert.Equal("40/40", Text("EnemyHPText"));
     }
 
     [Fact]
