@@ -27,6 +27,7 @@ namespace Host
             if (url == null) url = ServerStub.GameServer.Start();
             Server.APP_ROOT = url;
             Directory.CreateDirectory(dataDir);
+            ServerStub.GameServer.chipFile = Path.Combine(dataDir, "server_chip.txt");
             Application.persistentDataPath = dataDir;
             Screen.SetResolution(640, 960, false);
             Scene.Build();

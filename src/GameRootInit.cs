@@ -19,6 +19,12 @@ public partial class GameRoot : MonoBehaviour {
 		User.Load();
 		UserDataManager.instance.UserToApp();
 		App.LoadFloorData();
+		// each owned character stands on its place, as its first purchase put it
+		for(int id=0;id<App.charaNum.Length && id<App.ENEMY_POSITION_ID;id++){
+			if(App.charaNum[id] > 0){
+				App.battleCharaMap[id] = id + 1;
+			}
+		}
 
 		// server-bound settings
 		using (WWW www = new WWW(Server.APP_ROOT + "/bind.txt")){

@@ -85,6 +85,7 @@ public class ServerTests : TestGame
         App.charaNum[1] = 3;
         UserDataManager.instance.AppToUser();
         User.Save();
+        Run("send InputManager OnReview", "wait 0.5", "tap ReviewPopup/Buttons/bt_review", "wait 2");
 
         Player.Start(dataDir);
         var show = Run("wait 5", "show");
@@ -92,6 +93,15 @@ public class ServerTests : TestGame
         Assert.Contains("FloorCounter/1 [Image/UI/7]", show);
         Assert.Contains("ProdCounter \"12345\"", show);
         Assert.Equal(3, App.charaNum[1]);
+        // the bought rabbit stands on its place, the chips are kept on the server
+        Assert.Contains("HomeScene/Chara_1/Anim/Image [Image/chara/usagi", show);
+        Assert.Equal(10, User.chip);
+
+        // another data folder is another player
+        Player.Start(dataDir + "_other");
+        Run("wait 5");
+        Assert.Equal(0, User.chip);
+        Directory.Delete(dataDir + "_other", true);
     }
 
     [Fact]

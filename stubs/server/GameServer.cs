@@ -1,4 +1,4 @@
-// Stand-in for the game's server: a loopback HTTP server serving files/, the server time and the chip balance.
+// Stand-in for the game's server: a loopback HTTP server serving files/, the server time and the chip balance (kept in a file).
 using System;
 using System.IO;
 using System.Net;
@@ -12,8 +12,15 @@ namespace ServerStub
     {
         // seconds added to the server clock
         public static double timeOffset;
-        // the stored chip balance
-        public static long chip;
+        // the file that keeps the chip balance (the host names it in its data folder)
+        public static string chipFile;
+
+        // the stored chip balance, 0 until one is stored
+        public static long chip
+        {
+            get { long c; return File.Exists(chipFile) && long.TryParse(File.ReadAllText(chipFile), out c) ? c : 0; }
+            set { File.WriteAllText(chipFile, value.ToString()); }
+        }
 
         static HttpListener listener;
 
