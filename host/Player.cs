@@ -72,6 +72,9 @@ namespace Host
                     Engine.Pause(false);
                     Frame();
                     break;
+                case "wall":
+                    ReviewManager.instance.isWallButton = AD_NoahManager.instance.isOpenWall = a[1] == "on";
+                    break;
                 case "answer":
                     DialogManager.instance.Answer(a[1] == "yes");
                     break;

@@ -29,7 +29,8 @@ namespace Host
             var root = Obj(null, "GameRoot", 0, 0);
             var home = Obj(root, "HomeScene", 0, 0);
             var footer = Obj(home, "Footer", 0, -910);
-            Obj(footer, "bt_home", 80, 0, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(DispHomeButtonChange));
+            Obj(footer, "bt_home", 80, 0, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(DispHomeButtonChange)).GetComponent<DispHomeButtonChange>().sprites =
+                new[] { Resources.Load<Sprite>("Image/UI/bt_home_0"), Resources.Load<Sprite>("Image/UI/bt_home_1") };
             Obj(footer, "bt_shop", 240, 0, typeof(BoxCollider2D));
             Obj(footer, "bt_history", 400, 0, typeof(BoxCollider2D));
             Obj(footer, "bt_share", 560, 0, typeof(BoxCollider2D));

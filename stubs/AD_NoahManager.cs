@@ -1,4 +1,4 @@
-// Stand-in for the Noah offer wall SDK: the wall is offered only when isOpenWall is set (by the host or a test).
+// Stand-in for the Noah offer wall SDK: the wall is offered only when isOpenWall is set (by the host's `wall` command or a test).
 public class AD_NoahManager
 {
     public static AD_NoahManager instance = new AD_NoahManager();

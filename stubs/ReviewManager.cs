@@ -1,4 +1,4 @@
-// Stand-in for the review/ad checkpoint SDK: prints the checkpoints; the wall button is offered only when isWallButton is set.
+// Stand-in for the review/ad checkpoint SDK: prints the checkpoints; the wall button is offered only when isWallButton is set (by the host's `wall` command or a test).
 public class ReviewManager
 {
     public static ReviewManager instance = new ReviewManager();
