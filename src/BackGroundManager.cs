@@ -82,10 +82,12 @@ public class BackGroundManager : MonoBehaviour {
         {
             return;
         }
-        long nowTime = App.oldResumeTimer;
-        // If the server time fails to parse, TryParse sets nowTime to 0 and not back to the old
-        // timer.
-        long.TryParse(ServerManager.instance.time, out nowTime);
+        long nowTime;
+        // If the server time fails to parse, no time is taken to have passed.
+        if (!long.TryParse(ServerManager.instance.time, out nowTime))
+        {
+            nowTime = App.oldResumeTimer;
+        }
 
         Debug.Log("now:" + nowTime + "\nold:" + App.oldResumeTimer + "\n");
 
@@ -113,8 +115,11 @@ public class BackGroundManager : MonoBehaviour {
         }
         long offlineCnt = 0;
         // Example: 3600 s away with a 600 s interval gives 6 - 1 = 5, and the reward is gold times
-        // 6. A zero repeat interval makes this division meaningless.
-        offlineCnt = (long)(Mathf.Abs(nowTime - App.oldResumeTimer) / repeat) - 1;
+        // 6. Without a repeat interval the reward is gold once.
+        if (repeat > 0)
+        {
+            offlineCnt = (long)(Mathf.Abs(nowTime - App.oldResumeTimer) / repeat) - 1;
+        }
 
         if (offlineCnt < 0)
         {

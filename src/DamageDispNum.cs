@@ -15,11 +15,9 @@ public class DamageDispNum : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		// At most 30 are alive at once. Every path that destroys this object must decrement the
-		// count so the total stays balanced.
+		// At most 30 are alive at once. OnDestroy decrements the count on every path.
 		dispcnt++;
 		if (dispcnt > 30) {
-			dispcnt--;
 			Destroy (this.gameObject);
 			return;
 		}
@@ -41,7 +39,6 @@ public class DamageDispNum : MonoBehaviour
 	{
 		lifetimer -= Time.deltaTime;
 		if (lifetimer < 0) {
-			dispcnt--;
 			Destroy (this.gameObject);
 			return;
 		}
@@ -55,5 +52,10 @@ public class DamageDispNum : MonoBehaviour
 		// The alpha goes from 1 to 0 over the 2 s lifetime.
 		uitext.color = new Color (uitext.color.r, uitext.color.g, uitext.color.b, lifetimer / 2.0f);
 
+	}
+
+	void OnDestroy ()
+	{
+		dispcnt--;
 	}
 }

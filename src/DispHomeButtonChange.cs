@@ -13,11 +13,11 @@ public class DispHomeButtonChange : MonoBehaviour
 
 	void Update ()
 	{
-		// Both branches set sprites[1], so the array needs at least two entries.
+		// sprites[1] in the home scene, sprites[0] elsewhere.
 		if (SylaRiaFramework.App.sceneName == "HomeScene") {
 			sr.sprite = sprites [1];
 		} else {
-			sr.sprite = sprites [1];
+			sr.sprite = sprites [0];
 		}
 	}
 }

@@ -19,7 +19,7 @@ public class EffectTishibuki : MonoBehaviour
 	
 	void AnimEnd ()
 	{
-		// Releases this object's slot. Objects destroyed some other way do not release their slot.
+		// Releases this object's slot; FightBoss clears effects through here too.
 		tishibukiCnt--;
 		Destroy (this.gameObject);
 	}

@@ -36,8 +36,7 @@ public class FightBoss : MonoBehaviour
 			return;
 		}
 
-		// Clears leftover effects. The counters those objects hold are not decremented on this
-		// path.
+		// Clears leftover effects; each releases its slot in its counter.
 		GameObject[] GOs = GameObject.FindGameObjectsWithTag ("DamageDispNum");
 		foreach (GameObject go in GOs) {
 			Destroy (go);
@@ -45,7 +44,7 @@ public class FightBoss : MonoBehaviour
 
 		GameObject[] GOs2 = GameObject.FindGameObjectsWithTag ("Tishibuki");
 		foreach (GameObject go in GOs2) {
-			Destroy (go);
+			go.SendMessage ("AnimEnd");
 		}
 		App.isStageStartAnim = true;
 

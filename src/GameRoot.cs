@@ -582,8 +582,8 @@ public partial class GameRoot : MonoBehaviour {
 			Debug.Log("floor:"+App.floor + "/loop floor:"+(App.stagedata.GetLength(0) - 1));
 			// On the stage before the last data row, stage is reset to 0. The increment below then
 			// brings it back to 1, so the stages loop. For example, with 51 rows, stage 50 becomes
-			// 0 and then 1.
-			if(App.stage >= App.stagedata.GetLength(0) - 1){
+			// 0 and then 1. After a negative feedback the stage stays.
+			if(App.stage >= App.stagedata.GetLength(0) - 1 && !App.isNegativeFeedBack){
 				Debug.Log("Loop");	
 				App.stage = 0;
 				App.loopcnt++;
@@ -671,10 +671,9 @@ public partial class GameRoot : MonoBehaviour {
 
 		// レビュー記憶処理
 		yield return new WaitForSeconds(1);
-		// A reward of 10 chips is the default. If reviewPoint is set but fails to parse, TryParse
-		// gives 0 chips.
-		var chip = 10;
-		int.TryParse(Server.GetBind("reviewPoint"),out chip);
+		// A reward of 10 chips is the default, when reviewPoint is missing or fails to parse.
+		int chip;
+		if(!int.TryParse(Server.GetBind("reviewPoint"),out chip)) chip = 10;
 		User.chip += chip;
 		// Local data is pushed first so the chip reward reaches the server before it is pulled
 		// back.

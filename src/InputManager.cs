@@ -346,7 +346,7 @@ public class InputManager : MonoBehaviour
 
             if (touch.phase == TouchPhase.Ended)
             {
-                rayUp = Camera.main.ScreenPointToRay(Input.mousePosition);
+                rayUp = Camera.main.ScreenPointToRay(touch.position);
                 hitUp = Physics2D.Raycast(rayUp.origin, rayUp.direction);
 
                 if (multi[i])
@@ -680,7 +680,7 @@ public class InputManager : MonoBehaviour
                 limit = int.MaxValue;
             }
 
-            if (num >= 0 && num <= limit)
+            if (num >= 0 && num < limit)
             {
                 BigDecimal cost1 = 0;
                 BigDecimal cost2 = 0;
@@ -795,6 +795,10 @@ public class InputManager : MonoBehaviour
         {
             StartCoroutine(CharaShare(res2 =>
             {
+                if (!res2)
+                {
+                    return;
+                }
                 App.isPostBoost = true;
                 SNSManager.instance.PostToFacebook(
                     App.Rep(Server.GetBind("share_text_" + (App.LANGUAGE_ROOT == "la_JP" ? "jp" : "en"))),
@@ -805,6 +809,10 @@ public class InputManager : MonoBehaviour
         {
             StartCoroutine(CharaShare(res2 =>
             {
+                if (!res2)
+                {
+                    return;
+                }
                 App.isPostBoost = true;
                 SNSManager.instance.PostToTwitter(
                     App.Rep(Server.GetBind("share_text_" + (App.LANGUAGE_ROOT == "la_JP" ? "jp" : "en"))),
@@ -815,6 +823,10 @@ public class InputManager : MonoBehaviour
         {
             StartCoroutine(CharaShare(res2 =>
             {
+                if (!res2)
+                {
+                    return;
+                }
                 App.isPostBoost = true;
                 SNSManager.instance.PostToLINE(
                     App.Rep(Server.GetBind("share_line_text_" + (App.LANGUAGE_ROOT == "la_JP" ? "jp" : "en"))),
@@ -880,6 +892,10 @@ public class InputManager : MonoBehaviour
         {
             StartCoroutine(CharaShare(res2 =>
             {
+                if (!res2)
+                {
+                    return;
+                }
                 App.isPostBoost = true;
                 SNSManager.instance.PostToFacebook(
                     App.Rep(Server.GetBind("share_text_" + (App.LANGUAGE_ROOT == "la_JP" ? "jp" : "en"))),
@@ -890,6 +906,10 @@ public class InputManager : MonoBehaviour
         {
             StartCoroutine(CharaShare(res2 =>
             {
+                if (!res2)
+                {
+                    return;
+                }
                 App.isPostBoost = true;
                 SNSManager.instance.PostToTwitter(
                     App.Rep(Server.GetBind("share_text_" + (App.LANGUAGE_ROOT == "la_JP" ? "jp" : "en"))),
@@ -900,6 +920,10 @@ public class InputManager : MonoBehaviour
         {
             StartCoroutine(CharaShare(res2 =>
             {
+                if (!res2)
+                {
+                    return;
+                }
                 App.isPostBoost = true;
                 SNSManager.instance.PostToLINE(
                     App.Rep(Server.GetBind("share_line_text_" + (App.LANGUAGE_ROOT == "la_JP" ? "jp" : "en"))),
@@ -1125,8 +1149,11 @@ public class InputManager : MonoBehaviour
         else
         {
             PlayerPrefs.SetInt("is_review", 1);
-            int chip = 10;
-            int.TryParse(Server.GetBind("reviewPoint"), out chip);
+            int chip;
+            if (!int.TryParse(Server.GetBind("reviewPoint"), out chip))
+            {
+                chip = 10;
+            }
             User.chip += chip;
             yield return StartCoroutine(ServerManager.instance.LocalToServer());
             yield return StartCoroutine(ServerManager.instance.ServerToLocal(true));
@@ -1262,6 +1289,10 @@ public class InputManager : MonoBehaviour
         {
             StartCoroutine(PopupShare(res2 =>
             {
+                if (!res2)
+                {
+                    return;
+                }
                 App.isPostBoost = true;
                 SNSManager.instance.PostToFacebook(
                     App.Rep(Server.GetBind("share_text_" + (App.LANGUAGE_ROOT == "la_JP" ? "jp" : "en"))),
@@ -1272,6 +1303,10 @@ public class InputManager : MonoBehaviour
         {
             StartCoroutine(PopupShare(res2 =>
             {
+                if (!res2)
+                {
+                    return;
+                }
                 App.isPostBoost = true;
                 SNSManager.instance.PostToTwitter(
                     App.Rep(Server.GetBind("share_text_" + (App.LANGUAGE_ROOT == "la_JP" ? "jp" : "en"))),
@@ -1282,6 +1317,10 @@ public class InputManager : MonoBehaviour
         {
             StartCoroutine(PopupShare(res2 =>
             {
+                if (!res2)
+                {
+                    return;
+                }
                 App.isPostBoost = true;
                 SNSManager.instance.PostToLINE(
                     App.Rep(Server.GetBind("share_line_text_" + (App.LANGUAGE_ROOT == "la_JP" ? "jp" : "en"))),
@@ -1350,6 +1389,10 @@ public class InputManager : MonoBehaviour
         {
             StartCoroutine(PopupShare(res2 =>
             {
+                if (!res2)
+                {
+                    return;
+                }
                 App.isPostBoost = true;
                 SNSManager.instance.PostToFacebook(
                     App.Rep(Server.GetBind("share_text_" + (App.LANGUAGE_ROOT == "la_JP" ? "jp" : "en"))),
@@ -1360,6 +1403,10 @@ public class InputManager : MonoBehaviour
         {
             StartCoroutine(PopupShare(res2 =>
             {
+                if (!res2)
+                {
+                    return;
+                }
                 App.isPostBoost = true;
                 SNSManager.instance.PostToTwitter(
                     App.Rep(Server.GetBind("share_text_" + (App.LANGUAGE_ROOT == "la_JP" ? "jp" : "en"))),
@@ -1370,6 +1417,10 @@ public class InputManager : MonoBehaviour
         {
             StartCoroutine(PopupShare(res2 =>
             {
+                if (!res2)
+                {
+                    return;
+                }
                 App.isPostBoost = true;
                 SNSManager.instance.PostToLINE(
                     App.Rep(Server.GetBind("share_line_text_" + (App.LANGUAGE_ROOT == "la_JP" ? "jp" : "en"))),
@@ -1684,8 +1735,11 @@ public class InputManager : MonoBehaviour
             }
         }
 
-        int limit = 5;
-        int.TryParse(Server.GetBind("trans_interstitial_cnt"), out limit);
+        int limit;
+        if (!int.TryParse(Server.GetBind("trans_interstitial_cnt"), out limit))
+        {
+            limit = 5;
+        }
         if (adCounterOnFooterButton >= limit)
         {
             AdManager.ins.ShowInterstitial("trans_inter");

@@ -156,7 +156,10 @@ public class LoadingScene : MonoBehaviour
                 if (splitcounter > 0)
                 {
                     isDownload = ServerManager.instance.Download(SylaRiaFramework.Server.APP_ROOT + "/zip/" + nowloadFile + "/" + nowloadFile + string.Empty, nowloadFile, "zip", 10.0f, splitcounter);
-                    splitcounter--;
+                    if (isDownload)
+                    {
+                        splitcounter--;
+                    }
 
                 }
 

@@ -553,12 +553,11 @@ public class StoryController : MonoBehaviour
     }
 
     /// <summary>
-    /// The check is against this instance itself, so a second controller replaces the reference
-    /// rather than destroying itself.
+    /// A second controller destroys itself and the first one stays the reference.
     /// </summary>
     void Singleton()
     {
-        if (instance == this)
+        if (instance != null)
         {
             Destroy(this.gameObject);
             return;

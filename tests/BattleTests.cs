@@ -87,6 +87,15 @@ public class BattleTests : TestGame
         Assert.Equal((BigDecimal)60, App.EnemyMAXHP);
         Assert.Equal((BigDecimal)20, App.enemyGold);
         Assert.Equal("scene HomeScene", Run("show").Split('\n')[0]);
+
+        // stepped back onto the last stage, a clear stays on it
+        Run("send HomeScene/FightBoss OnClick", "wait 15");
+        Assert.NotNull(GameObject.Find("NextStagePopup"));
+        Run("tap NextStagePopup/Buttons/bt_next", "wait 0.5");
+        Assert.Equal(10L, App.floor);
+        Assert.Equal(10, App.stage);
+        Assert.Equal(0, App.loopcnt);
+        Assert.EndsWith("/400", Text("EnemyHPText"));
     }
 
     [Fact]
@@ -151,6 +160,23 @@ public class BattleTests : TestGame
     }
 
     [Fact]
+    public void FightBossClearsTheEffectsAndNewOnesStillShow()
+    {
+        // the hero's attack drops a tissue effect every 10 frames, 11 at most
+        Goto(10, 10, 0, 0);
+        Run("send Chara_0/Anim ChangeSpriteAttack", "wait 4");
+        Assert.Equal(11, GameObject.FindGameObjectsWithTag("Tishibuki").Length);
+        var ten = "tap" + string.Concat(System.Linq.Enumerable.Repeat(" HomeScene/TouchProd", 10));
+        Run(ten, ten, "wait 0.1");
+        Assert.Equal(20, GameObject.FindGameObjectsWithTag("DamageDispNum").Length);
+        Run("send HomeScene/FightBoss OnClick", "wait 3");
+        Assert.Empty(GameObject.FindGameObjectsWithTag("DamageDispNum"));
+        Run(ten, ten, "wait 0.1");
+        Assert.Equal(20, GameObject.FindGameObjectsWithTag("DamageDispNum").Length);
+        Assert.NotEmpty(GameObject.FindGameObjectsWithTag("Tishibuki"));
+    }
+
+    [Fact]
     public void ATapAndTheSpecialAttackDamageTheEnemy()
     {
         Goto(1, 1, 0, 0);
@@ -158,6 +184,9 @@ public class BattleTests : TestGame
         Run("tap HomeScene/TouchProd", "wait 0.3");
         Assert.Equal(taps + 1, App.tapCnt);
         Assert.Equal("29/30", Text("EnemyHPText"));
+        // a second finger's release is matched where that finger lifts
+        Run("tap HomeScene/EffectGage HomeScene/TouchProd", "wait 0.3");
+        Assert.Equal("28/30", Text("EnemyHPText"));
         Run("tap HomeScene/EffectGage", "wait 0.3");
         // 50 times the tap damage fells the enemy; the gauge starts again
         Assert.True(App.isClearAnim);
@@ -190,16 +219,16 @@ public class BattleTests : TestGame
         Assert.Equal(2, App.charaNum[0]);
         Assert.Equal((BigDecimal)2, App.touchPower);
 
-        // the fox stops at its limit of 9: the tenth is sold, the eleventh is not
-        App.charaNum[11] = 9;
+        // the fox stops at its limit of 9: the ninth is sold, the tenth is not
+        App.charaNum[11] = 8;
         UserDataManager.instance.AppToUser();
         Run("tap CharaPopup/Buttons/bt_close", "send CharaShopCanvas/Icons/AutoProd11 OnClick", "wait 0.5");
         App.AddProd(1000000000);
         Run("tap CharaPopup/Buttons/bt_buy", "wait 0.2");
-        Assert.Equal(10, App.charaNum[11]);
+        Assert.Equal(9, App.charaNum[11]);
         Assert.False(NotBuy());
         Run("tap CharaPopup/Buttons/bt_buy", "wait 0.2");
-        Assert.Equal(10, App.charaNum[11]);
+        Assert.Equal(9, App.charaNum[11]);
         Assert.True(NotBuy());
     }
 

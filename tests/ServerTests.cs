@@ -126,6 +126,10 @@ public class ServerTests : TestGame
         Assert.Contains("Dialog \"While you were away your party earned " + BigDecimal.DecimalToString(earned) + " gold.\"", away);
         Assert.Equal(gold + earned, App.prod);
         Assert.Equal(0f, App.spAttackTimer);
+
+        // with no interval the absence pays for one
+        App.UpdateLang("repeating_interval", string.Empty);
+        Assert.Contains(BigDecimal.DecimalToString(Calc.GetEnemyGold(App.floor)) + " gold.", Run("background 3600"));
     }
 
     static void Clear()

@@ -18,7 +18,7 @@ namespace UnityEngine
         internal static readonly List<Object> doomed = new List<Object>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
 
-        // One frame: Start, OnMouseDown, Update, coroutines, LateUpdate, OnPostRender, then the destroyed objects go.
+        // One frame: Start, OnMouseDown, Update, coroutines, LateUpdate, OnPostRender, then the destroyed objects go (OnDestroy).
         public static void Frame(float seconds)
         {
             Time.Advance(seconds);
@@ -133,8 +133,8 @@ namespace UnityEngine
                 g.transform.Link(null);
                 foreach (var c in g.comps)
                 {
+                    if (c is MonoBehaviour b && behaviours.Remove(b) && b.awoken) Call(b, "OnDestroy");
                     c.destroyed = true;
-                    if (c is MonoBehaviour b) behaviours.Remove(b);
                 }
                 objects.Remove(g);
             }
