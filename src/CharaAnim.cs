@@ -109,7 +109,6 @@ public class CharaAnim : MonoBehaviour
 		animator.Play ("Base.battle_mychara_entry");
 		isAttackMode = false;
 		attackEffectCnt = 0;
-		mapID = mapID;
 		if (mapID >= 0) {
 			attackTime = UnityEngine.Random.Range (0f, 3f);
 		}
@@ -431,7 +430,7 @@ public class CharaAnim : MonoBehaviour
 				App.battleDestroyMap[id] = 1;
 			}
 		}
-		var eff = Util.CreateGameObject ("Prefab/Effect/EffectImpact", "EffectImpact");
+		Util.CreateGameObject ("Prefab/Effect/EffectImpact", "EffectImpact");
 	}
 
 	/// <summary>
@@ -445,7 +444,7 @@ public class CharaAnim : MonoBehaviour
 				App.battleDestroyMap[id] = 1;
 			}
 		}
-        var eff = Util.CreateGameObject ("Prefab/Effect/EffectBeam1Way", "EffectBeam1Way");
+        Util.CreateGameObject ("Prefab/Effect/EffectBeam1Way", "EffectBeam1Way");
 	}
 
 	/// <summary>
@@ -460,6 +459,6 @@ public class CharaAnim : MonoBehaviour
 				App.battleDestroyMap[id] = 1;
 			}
 		}
-        var eff = Util.CreateGameObject ("Prefab/Effect/EffectBeam2Way", "EffectBeam2Way");
+        Util.CreateGameObject ("Prefab/Effect/EffectBeam2Way", "EffectBeam2Way");
 	}
 }

@@ -44,7 +44,7 @@ public class CharaPopupMes : MonoBehaviour
 				break;
 			}
 
-			string[] chara_title = App.chara [App.selectPopupCharaID] [7].Split ("|" [0]);
+			string[] chara_title = App.chara [App.selectPopupCharaID] [7].Split ('|');
 
 			tmp.AppendLine (chara_title [evo]);
 			// A count of -1 marks a character not yet unlocked. Its message names the title of the
@@ -62,8 +62,8 @@ public class CharaPopupMes : MonoBehaviour
 					evo = 2;
 					break;
 				}
-				string[] chara_title2 = App.chara [App.selectPopupCharaID - 1] [7].Split ("|" [0]);
-				tmp.AppendLine (App.Rep(App.chara [App.selectPopupCharaID] [9]).Replace ("%chara_title%", string.Empty + chara_title2 [evo]));
+				string[] chara_title2 = App.chara [App.selectPopupCharaID - 1] [7].Split ('|');
+				tmp.AppendLine (App.Rep(App.chara [App.selectPopupCharaID] [9]).Replace ("%chara_title%", chara_title2 [evo]));
 			} else {
 				BigDecimal baseCost = 0;
 				BigDecimal baseBonus = 0;
@@ -76,7 +76,7 @@ public class CharaPopupMes : MonoBehaviour
 
 				// The cost depends on how many are already owned, so it grows with each purchase.
 				baseCost = Calc.CostChara (baseCost, diffnum, App.selectPopupCharaID);
-				tmp.AppendLine (App.Rep(App.chara [App.selectPopupCharaID] [8]).Replace ("%chara_cost%", string.Empty + BigDecimal.DecimalToString (baseCost)).Replace ("%chara_have%", string.Empty + diffnum).Replace ("%chara_title%", string.Empty + chara_title [evo]));
+				tmp.AppendLine (App.Rep(App.chara [App.selectPopupCharaID] [8]).Replace ("%chara_cost%", BigDecimal.DecimalToString (baseCost)).Replace ("%chara_have%", string.Empty + diffnum).Replace ("%chara_title%", chara_title [evo]));
 			}
 			uText.text = tmp.ToString ();
 		}

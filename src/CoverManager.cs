@@ -28,7 +28,7 @@ public class CoverManager : MonoBehaviour
 			// 生成
 			instance = this;
 			// Drawn at sorting order 9999 so the cover sits above other sprites.
-			sr = GetComponent<SpriteRenderer> () as SpriteRenderer;
+			sr = GetComponent<SpriteRenderer> ();
 			sr.sortingOrder = 9999;
 			// Kept across scene loads, so later duplicates destroy themselves.
 			DontDestroyOnLoad (gameObject);

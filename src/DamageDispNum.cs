@@ -31,7 +31,6 @@ public class DamageDispNum : MonoBehaviour
 
 		lifetimer = 2.0f;
 		uitext = GetComponent<Text> ();
-		Color tempcolor = uitext.color;
 	}
 	
 	// Update is called once per frame

@@ -20,7 +20,7 @@ public class EnemyHPText : MonoBehaviour
 	{
 		while (true) {
 			// Redrawn every 0.2 s and shown as "current/max" in unit notation.
-			uitext.text = (string.Empty + ((BigInteger)App.enemyHP).ToUnitString (10)) + "/" + ((BigInteger)App.EnemyMAXHP).ToUnitString (10);
+			uitext.text = ((BigInteger)App.enemyHP).ToUnitString (10) + "/" + ((BigInteger)App.EnemyMAXHP).ToUnitString (10);
 			yield return new WaitForSeconds (0.2f);
 		}
 	}

@@ -9,7 +9,7 @@ public class FreeButtonDouble : MonoBehaviour
     {
 		// Kept only when the offer wall check returns true. FreeButtonSingle uses the opposite
 		// rule.
-		if(AD_NoahManager.instance.IsOpenWallCheck() != true)  
+		if(!AD_NoahManager.instance.IsOpenWallCheck())  
 		{
             Destroy(gameObject);
 		}

@@ -8,7 +8,7 @@ public class FreeButtonSingle : MonoBehaviour {
     {
 		// Removed when the offer wall is available, so exactly one of the single or double buttons
 		// remains.
-		if(AD_NoahManager.instance.IsOpenWallCheck() == true)  
+		if(AD_NoahManager.instance.IsOpenWallCheck())  
 		{
 			Destroy(gameObject);
 		}

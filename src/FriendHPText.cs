@@ -22,7 +22,7 @@ public class FriendHPText : MonoBehaviour
 	{
 		while (true) {
 
-			uitext.text = (string.Empty + ((BigInteger)App.friendHP).ToUnitString (10)) + "/" + ((BigInteger)App.FriendMAXHP).ToUnitString (10);
+			uitext.text = ((BigInteger)App.friendHP).ToUnitString (10) + "/" + ((BigInteger)App.FriendMAXHP).ToUnitString (10);
 			yield return new WaitForSeconds (0.2f);
 		}
 	}

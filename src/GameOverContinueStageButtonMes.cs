@@ -22,12 +22,6 @@ public class GameOverContinueStageButtonMes : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		// toNextFloor is clamped but never used. The message shows App.floor itself.
-		BigInteger toNextFloor = App.floor;
-		if (toNextFloor < 2) {
-			toNextFloor = 2;
-		}
-	
 		uitext.text = 
 			string.Format (App.GetLang ("continue_mes"),
 			                App.GetLang ("continue_cost"), 

@@ -33,7 +33,7 @@ public class GameOverPopupBG : MonoBehaviour
 	IEnumerator Init ()
 	{
 		
-		string path = string.Empty + Application.streamingAssetsPath + "/Image/clear_popup/clear_banbi01.png";
+		string path = Application.streamingAssetsPath + "/Image/clear_popup/clear_banbi01.png";
 		using (WWW www = new WWW (path)) {
 			yield return www;
 			if (www.error != null) {

@@ -53,9 +53,8 @@ public partial class GameRoot : MonoBehaviour {
 			}
 		}
 
-		string filename = "in_game_const.txt";
 		// const
-		filename = "in_game_const.txt";
+		string filename = "in_game_const.txt";
 		using (WWW www = new WWW(Server.APP_ROOT + "/" + filename)){
 			yield return www;
 			if( www.error != null){

@@ -79,10 +79,6 @@ public class InputManager : MonoBehaviour
 
     private delegate void SomeScene();
 
-    public InputManager()
-    {
-    }
-
 
     private static int adCounterOnFooterButton = 0;
 
@@ -251,7 +247,7 @@ public class InputManager : MonoBehaviour
 
         if (Input.GetMouseButton(0))
         {
-            if ((bool) obj)
+            if (obj)
             {
                 TouchingBehaviour();
             }
@@ -267,7 +263,7 @@ public class InputManager : MonoBehaviour
                 TouchEndBehaviour();
             }
 
-            if ((bool) hitUp)
+            if (hitUp)
             {
                 if (obj != hitUp.collider.gameObject)
                 {
@@ -357,7 +353,7 @@ public class InputManager : MonoBehaviour
                     TouchEndBehaviour();
                 }
 
-                if ((bool) hitUp)
+                if (hitUp)
                 {
                     bool flag = false;
                     foreach (var s in MultiTouchObj)
@@ -428,7 +424,7 @@ public class InputManager : MonoBehaviour
 
                 if (tutorial_flag)
                 {
-                    var charaLevelPopup = Util.CreatePopup("Prefab/Popup/CharaPopup", "CharaPopup");
+                    Util.CreatePopup("Prefab/Popup/CharaPopup", "CharaPopup");
                 }
 
                 App.uiEventTouchObj = null;
@@ -439,7 +435,7 @@ public class InputManager : MonoBehaviour
                 App.selectPopupCharaType = 1;
                 int.TryParse(uieventObj.name.Replace("BOSS", string.Empty), out App.selectPopupCharaID);
                 App.selectPopupCharaID += 20;
-                var bossPopup = Util.CreatePopup("Prefab/Popup/BossPopup", "BossPopup");
+                Util.CreatePopup("Prefab/Popup/BossPopup", "BossPopup");
                 App.uiEventTouchObj = null;
             }
         }
@@ -569,7 +565,7 @@ public class InputManager : MonoBehaviour
                     User.SetData("highDamage", App.highDamage);
                 }
 
-                User.SetData("spAttackTimer", (float) App.spAttackTimer);
+                User.SetData("spAttackTimer", App.spAttackTimer);
                 App.isClearAnim = App.AddDamage(-spAttack,false);
 
                 var spSize = App.BOSS.GetComponent<SpriteRenderer>().sprite.bounds.center;
@@ -583,9 +579,7 @@ public class InputManager : MonoBehaviour
 
     public void OnHistory(int n)
     {
-        var storyID = n;
-
-        StoryController.instance.StoryInit(storyID);
+        StoryController.instance.StoryInit(n);
         CameraUtility.instance.SceneTrans("StoryModeScene");
     }
 
@@ -616,24 +610,24 @@ public class InputManager : MonoBehaviour
             }
             else
             {
-                var itemPopup = Util.CreatePopup("Prefab/Popup/ItemPopup", "ItemPopup");
+                Util.CreatePopup("Prefab/Popup/ItemPopup", "ItemPopup");
             }
         }
     }
 
     public void OnReview()
     {
-        var reviewPopup = Util.CreatePopup("Prefab/Popup/ReviewPopup", "ReviewPopup");
+        Util.CreatePopup("Prefab/Popup/ReviewPopup", "ReviewPopup");
     }
 
     public void OnShareBoost()
     {
-        var sharePopup = Util.CreatePopup("Prefab/Popup/ShareBoostPopup", "ShareBoostPopup");
+        Util.CreatePopup("Prefab/Popup/ShareBoostPopup", "ShareBoostPopup");
     }
 
     public void OnFree()
     {
-        var sharePopup = Util.CreatePopup("Prefab/Popup/FreePopup", "FreePopup");
+        Util.CreatePopup("Prefab/Popup/FreePopup", "FreePopup");
     }
 
     private void ShopScene()
@@ -1014,7 +1008,7 @@ public class InputManager : MonoBehaviour
 
                 if (objname == "bt_buy")
                 {
-                    BigInteger num = (BigInteger)App.itemNum[App.selectPopupItemID];
+                    BigInteger num = App.itemNum[App.selectPopupItemID];
                     var item = App.item[App.selectPopupItemID];
                     int limit = 0;
                     int type = 0;
@@ -1096,7 +1090,7 @@ public class InputManager : MonoBehaviour
             SNSManager.instance.PostToFacebook(
                 App.Rep(Server.GetBind("share_text_" + (App.LANGUAGE_ROOT == "la_JP" ? "jp" : "en"))),
                 Server.GetBind("share_url"),
-                Application.persistentDataPath + "/item_popup/item_thum_" + ((int) App.selectPopupItemID + 1) + ".png");
+                Application.persistentDataPath + "/item_popup/item_thum_" + (App.selectPopupItemID + 1) + ".png");
         }
         else if (objname == "share_02")
         {
@@ -1104,7 +1098,7 @@ public class InputManager : MonoBehaviour
             SNSManager.instance.PostToTwitter(
                 App.Rep(Server.GetBind("share_text_" + (App.LANGUAGE_ROOT == "la_JP" ? "jp" : "en"))),
                 Server.GetBind("share_url"),
-                Application.persistentDataPath + "/item_popup/item_thum_" + ((int) App.selectPopupItemID + 1) + ".png");
+                Application.persistentDataPath + "/item_popup/item_thum_" + (App.selectPopupItemID + 1) + ".png");
         }
         else if (objname == "share_03")
         {
@@ -1112,7 +1106,7 @@ public class InputManager : MonoBehaviour
             SNSManager.instance.PostToLINE(
                 App.Rep(Server.GetBind("share_line_text_" + (App.LANGUAGE_ROOT == "la_JP" ? "jp" : "en"))),
                 Server.GetBind("share_url"),
-                Application.persistentDataPath + "/item_popup/item_thum_" + ((int) App.selectPopupItemID + 1) + ".png");
+                Application.persistentDataPath + "/item_popup/item_thum_" + (App.selectPopupItemID + 1) + ".png");
         }
     }
 
@@ -1456,8 +1450,7 @@ public class InputManager : MonoBehaviour
             }
             else
             {
-                string mode = "back_floor";
-                mode = App.stagedata[App.stage - 1][5];
+                string mode = App.stagedata[App.stage - 1][5];
                 if (mode == "back_floor")
                 {
                     UserDataManager.instance.UserToApp();
@@ -1578,7 +1571,7 @@ public class InputManager : MonoBehaviour
     private IEnumerator PopupShare(Action<bool> callback)
     {
         using (WWW www =
-            new WWW(String.Format(Server.APP_ROOT + "/screenshot/popup/lose_boss01.png")))
+            new WWW(Server.APP_ROOT + "/screenshot/popup/lose_boss01.png"))
         {
             yield return www;
             if (www.error != null)

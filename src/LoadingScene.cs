@@ -155,7 +155,7 @@ public class LoadingScene : MonoBehaviour
 
                 if (splitcounter > 0)
                 {
-                    isDownload = ServerManager.instance.Download(SylaRiaFramework.Server.APP_ROOT + "/zip/" + nowloadFile + "/" + nowloadFile + string.Empty, nowloadFile, "zip", 10.0f, splitcounter);
+                    isDownload = ServerManager.instance.Download(SylaRiaFramework.Server.APP_ROOT + "/zip/" + nowloadFile + "/" + nowloadFile, nowloadFile, "zip", 10.0f, splitcounter);
                     if (isDownload)
                     {
                         splitcounter--;
@@ -194,8 +194,7 @@ public class LoadingScene : MonoBehaviour
                 // is never accepted keeps this loop running forever.
                 while (splitcounter > 0)
                 {
-                    bool isDownloaded = false;
-                    isDownloaded = ServerManager.instance.Download(SylaRiaFramework.Server.APP_ROOT + "/zip/" + nowloadFile + "/" + nowloadFile + string.Empty, nowloadFile, "zip", 10.0f, splitcounter);
+                    bool isDownloaded = ServerManager.instance.Download(SylaRiaFramework.Server.APP_ROOT + "/zip/" + nowloadFile + "/" + nowloadFile, nowloadFile, "zip", 10.0f, splitcounter);
 
                     DispGage();
 
@@ -227,7 +226,7 @@ public class LoadingScene : MonoBehaviour
                 Debug.Log("Unzip");
 
                 // Unzip runs only after every part is accepted and status has left 1.
-                Zipper.UnZip((Application.persistentDataPath + "/zip/" + nowloadFile + ".zip"), splitMAX);
+                Zipper.UnZip(Application.persistentDataPath + "/zip/" + nowloadFile + ".zip", splitMAX);
             }
 
                     Debug.Log("Complete Download ZIP");

@@ -45,7 +45,7 @@ public class StoryController : MonoBehaviour
 
     string[] escapes = { "%newline%", "\n" };
 
-    char newline = "\n"[0];
+    char newline = '\n';
 
     TextAsset ta;
 
