@@ -298,7 +298,7 @@ public class CharaAnim : MonoBehaviour
 		App.battleDestroyMap [positionID] = 0;
 		attackTimer = 0;
 		entryTimer = 0;   
-		ArrayList mapIdAryay = new ArrayList ();
+		ArrayList mapIdArray = new ArrayList ();
 		int[] charaAry = new int[App.charaClassNum];
 		if (positionID == 0) {
             App.battleCharaMap[positionID] = 1;
@@ -314,11 +314,11 @@ public class CharaAnim : MonoBehaviour
             }
 			for (int i = 0; i < charaAry.Length; i++) {				
 				if (charaAry [i] > 0) {					
-					mapIdAryay.Add(charaAry [i]);
+					mapIdArray.Add(charaAry [i]);
 				}
 			}					
-			if (mapIdAryay.Count > 0) {						
-				var randId = (int)mapIdAryay [UnityEngine.Random.Range (0, mapIdAryay.Count)];
+			if (mapIdArray.Count > 0) {						
+				var randId = (int)mapIdArray [UnityEngine.Random.Range (0, mapIdArray.Count)];
 				App.battleCharaMap [positionID] = randId;
 			}
 		}

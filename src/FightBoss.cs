@@ -37,13 +37,13 @@ public class FightBoss : MonoBehaviour
 		}
 
 		// Clears leftover effects; each releases its slot in its counter.
-		GameObject[] GOs = GameObject.FindGameObjectsWithTag ("DamageDispNum");
-		foreach (GameObject go in GOs) {
+		GameObject[] damageNums = GameObject.FindGameObjectsWithTag ("DamageDispNum");
+		foreach (GameObject go in damageNums) {
 			Destroy (go);
 		}
 
-		GameObject[] GOs2 = GameObject.FindGameObjectsWithTag ("Tishibuki");
-		foreach (GameObject go in GOs2) {
+		GameObject[] tishibukis = GameObject.FindGameObjectsWithTag ("Tishibuki");
+		foreach (GameObject go in tishibukis) {
 			go.SendMessage ("AnimEnd");
 		}
 		App.isStageStartAnim = true;

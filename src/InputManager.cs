@@ -67,7 +67,7 @@ public class InputManager : MonoBehaviour
 
     private Vector3[] nowTouchPos = new Vector3[10];
 
-    private Dictionary<string, SomeScene> sceneMap;
+    private Dictionary<string, SceneTapHandler> sceneMap;
 
     public Vector3 nowTouchPosSingle;
 
@@ -77,7 +77,7 @@ public class InputManager : MonoBehaviour
     public string[] multiName = new string[10];
     public GameObject[] multiRoot = new GameObject[10];
 
-    private delegate void SomeScene();
+    private delegate void SceneTapHandler();
 
 
     private static int adCounterOnFooterButton = 0;
@@ -89,17 +89,17 @@ public class InputManager : MonoBehaviour
             return;
         }
 
-        bool flag = false;
+        bool isPermitted = false;
         foreach (var s in PermitDeleteObj)
         {
             if (s == obj.name)
             {
-                flag = true;
+                isPermitted = true;
                 break;
             }
         }
 
-        if (flag)
+        if (isPermitted)
         {
             Destroy(obj);
         }
@@ -110,7 +110,7 @@ public class InputManager : MonoBehaviour
         isNoResponseObj = false;
         ray = default(Ray);
         hit = default(RaycastHit2D);
-        sceneMap = new Dictionary<string, SomeScene>();
+        sceneMap = new Dictionary<string, SceneTapHandler>();
         sceneMap["HomeScene"] = HomeScene;
         sceneMap["ShopScene"] = ShopScene;
         sceneMap["HistoryScene"] = HistoryScene;
@@ -141,48 +141,48 @@ public class InputManager : MonoBehaviour
             }
         }
 
-        bool f1 = false;
+        bool isTouchSE = false;
         foreach (var s in TOUCH_SE_ResponseObj)
         {
             if (obj.name == s)
             {
-                f1 = true;
+                isTouchSE = true;
                 break;
             }
         }
 
-        if (f1)
+        if (isTouchSE)
         {
             SoundManager.instance.Play("se/touch.wav");
         }
 
-        bool f2 = false;
+        bool isOkSE = false;
         foreach (var s in OK_SE_ResponseObj)
         {
             if (obj.name == s)
             {
-                f2 = true;
+                isOkSE = true;
                 break;
             }
         }
 
-        if (f2)
+        if (isOkSE)
         {
             SoundManager.instance.Play("se/ok.wav");
         }
 
 
-        bool f3 = false;
+        bool isCancelSE = false;
         foreach (var s in CANCEL_SE_ResponseObj)
         {
             if (obj.name == s)
             {
-                f3 = true;
+                isCancelSE = true;
                 break;
             }
         }
 
-        if (f3)
+        if (isCancelSE)
         {
             SoundManager.instance.Play("se/cancel.wav");
         }
@@ -295,17 +295,17 @@ public class InputManager : MonoBehaviour
                 hit = Physics2D.Raycast(ray.origin, ray.direction);
                 if (hit)
                 {
-                    bool flag = false;
+                    bool isMultiTouchObj = false;
                     foreach (var s in MultiTouchObj)
                     {
                         if (hit.collider.gameObject.name == s)
                         {
-                            flag = true;
+                            isMultiTouchObj = true;
                             break;
                         }
                     }
 
-                    if (!flag)
+                    if (!isMultiTouchObj)
                     {
                         continue;
                     }
@@ -355,17 +355,17 @@ public class InputManager : MonoBehaviour
 
                 if (hitUp)
                 {
-                    bool flag = false;
+                    bool isMultiTouchObj = false;
                     foreach (var s in MultiTouchObj)
                     {
                         if (hitUp.collider.gameObject.name == s)
                         {
-                            flag = true;
+                            isMultiTouchObj = true;
                             break;
                         }
                     }
 
-                    if (!flag)
+                    if (!isMultiTouchObj)
                     {
                         continue;
                     }
@@ -586,14 +586,14 @@ public class InputManager : MonoBehaviour
     public void OnBuyItem(int n)
     {
         App.selectPopupItemID = n;
-        bool flag = App.isTutorial[TutorialController.tutorialMAX];
+        bool tutorial_flag = App.isTutorial[TutorialController.tutorialMAX];
         Debug.Log("itemID:" + App.selectPopupItemID + "/capsuleID:" + App.ItemRecoveryCapsuleID);
         if (App.selectPopupItemID == App.ItemRecoveryCapsuleID)
         {
-            flag = TutorialController.instance.BoostIconTap();
+            tutorial_flag = TutorialController.instance.BoostIconTap();
         }
 
-        if (flag)
+        if (tutorial_flag)
         {
             if (App.selectPopupItemID == App.ItemRecoveryCapsuleID)
             {
@@ -676,12 +676,12 @@ public class InputManager : MonoBehaviour
 
             if (num >= 0 && num < limit)
             {
-                BigDecimal cost1 = 0;
-                BigDecimal cost2 = 0;
-                BigDecimal.TryParse(chara[2], ref cost1);
-                BigDecimal.TryParse(chara[3], ref cost2);
-                cost1 = Calc.CostChara(cost1, num, App.selectPopupCharaID);
-                if (CostCheck(chara, cost1, 11))
+                BigDecimal cost = 0;
+                BigDecimal bonus = 0;
+                BigDecimal.TryParse(chara[2], ref cost);
+                BigDecimal.TryParse(chara[3], ref bonus);
+                cost = Calc.CostChara(cost, num, App.selectPopupCharaID);
+                if (CostCheck(chara, cost, 11))
                 {
                     TutorialController.instance.CharaBuyTap();
 

@@ -168,22 +168,22 @@ public class StoryController : MonoBehaviour
             return Vector3.zero;
         }
 
-        string[] val4 = str.Split(',');
+        string[] values = str.Split(',');
 
         float x = 0, y = 0, z = 0;
 
 
-        if (val4.Length >= 1)
+        if (values.Length >= 1)
         {
-            float.TryParse(val4[0], out x);
+            float.TryParse(values[0], out x);
         }
-        if (val4.Length >= 2)
+        if (values.Length >= 2)
         {
-            float.TryParse(val4[1], out y);
+            float.TryParse(values[1], out y);
         }
-        if (val4.Length >= 3)
+        if (values.Length >= 3)
         {
-            float.TryParse(val4[2], out z);
+            float.TryParse(values[2], out z);
         }
 
         return new Vector3(x, y, z);
@@ -196,26 +196,26 @@ public class StoryController : MonoBehaviour
             return Quaternion.identity;
         }
 
-        string[] val4 = str.Split(',');
+        string[] values = str.Split(',');
 
         float x = 0, y = 0, z = 0, w = 0;
 
 
-        if (val4.Length >= 1)
+        if (values.Length >= 1)
         {
-            float.TryParse(val4[0], out x);
+            float.TryParse(values[0], out x);
         }
-        if (val4.Length >= 2)
+        if (values.Length >= 2)
         {
-            float.TryParse(val4[1], out y);
+            float.TryParse(values[1], out y);
         }
-        if (val4.Length >= 3)
+        if (values.Length >= 3)
         {
-            float.TryParse(val4[2], out z);
+            float.TryParse(values[2], out z);
         }
-        if (val4.Length >= 4)
+        if (values.Length >= 4)
         {
-            float.TryParse(val4[3], out w);
+            float.TryParse(values[3], out w);
         }
 
         return new Quaternion(x, y, z, w);
@@ -228,26 +228,26 @@ public class StoryController : MonoBehaviour
             return Color.white;
         }
 
-        string[] val4 = str.Split(',');
+        string[] values = str.Split(',');
 
         float r = 0, g = 0, b = 0, a = 0;
 
 
-        if (val4.Length >= 1)
+        if (values.Length >= 1)
         {
-            float.TryParse(val4[0], out r);
+            float.TryParse(values[0], out r);
         }
-        if (val4.Length >= 2)
+        if (values.Length >= 2)
         {
-            float.TryParse(val4[1], out g);
+            float.TryParse(values[1], out g);
         }
-        if (val4.Length >= 3)
+        if (values.Length >= 3)
         {
-            float.TryParse(val4[2], out b);
+            float.TryParse(values[2], out b);
         }
-        if (val4.Length >= 4)
+        if (values.Length >= 4)
         {
-            float.TryParse(val4[3], out a);
+            float.TryParse(values[3], out a);
         }
 
         return new Color(r, g, b, a);
