@@ -28,7 +28,7 @@ public class CaptureScreenShotManager : MonoBehaviour {
             System.IO.Directory.CreateDirectory(Application.persistentDataPath + "/Img");
         }
         // Removes the previous capture first. File.Delete does not throw when the file is absent.
-        System.IO.File.Delete(Application.persistentDataPath + "/Img/src.png");
+        System.IO.File.Delete(Application.persistentDataPath + "/Img/" + temporaryScreenshotFilename);
 
         ScreenShotCamera.instance.ScreenShot((res)=>{
             Vector3 pos = Camera.main.transform.position;

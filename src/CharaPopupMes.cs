@@ -72,7 +72,7 @@ public class CharaPopupMes : MonoBehaviour
 				// A failed parse leaves the value set by TryParse, so the cost shown comes from
 				// whatever that value is.
 				BigDecimal.TryParse (App.chara [App.selectPopupCharaID] [2], ref baseCost);
-				BigDecimal.TryParse (App.chara [App.selectPopupCharaID] [3], ref baseBonus);
+				BigDecimal.TryParse (App.chara [App.selectPopupCharaID] [(int)CHARA_CSV.BONUS], ref baseBonus);
 
 				// The cost depends on how many are already owned, so it grows with each purchase.
 				baseCost = Calc.CostChara (baseCost, diffnum, App.selectPopupCharaID);

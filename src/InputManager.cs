@@ -679,7 +679,7 @@ public class InputManager : MonoBehaviour
                 BigDecimal cost = 0;
                 BigDecimal bonus = 0;
                 BigDecimal.TryParse(chara[2], ref cost);
-                BigDecimal.TryParse(chara[3], ref bonus);
+                BigDecimal.TryParse(chara[(int)CHARA_CSV.BONUS], ref bonus);
                 cost = Calc.CostChara(cost, num, App.selectPopupCharaID);
                 if (CostCheck(chara, cost, 11))
                 {
@@ -721,7 +721,7 @@ public class InputManager : MonoBehaviour
                         App.charaClassNum++;
 
 
-                        if (App.selectPopupCharaID < 15)
+                        if (App.selectPopupCharaID < App.ENEMY_POSITION_ID)
                         {
                             App.battleCharaMap[App.selectPopupCharaID] = App.selectPopupCharaID + 1;
                         }
